@@ -13,17 +13,28 @@ using UnityEngine;
 /// </summary>
 public class AnalyticHelper {
     public static List<KeyValuePair<string, Parameter[]>> queueData = new List<KeyValuePair<string, Parameter[]>>();
+    public static bool isReady;
     
     #region Merged from ClickButtonType
     public static void ButtonClick(FIRE_EVENT type) {
+        LogEvent(type.ToString(), GetDefaultParam());
     }
     public static void PreviewSong_Click(string songName) {
+        Dictionary<string, object> param = GetDefaultParam();
+        param.Add("song_name", songName);
+        LogEvent(FIRE_EVENT.PreviewSong.ToString(), param);
     }
 
     public static void ChangeBall(int ballid) {
+        Dictionary<string, object> param = GetDefaultParam();
+        param.Add("ball_id", ballid);
+        LogEvent(FIRE_EVENT.Change_Ball.ToString(), param);
     }
 
     public static void ChangeTheme(int themeid) {
+        Dictionary<string, object> param = GetDefaultParam();
+        param.Add("theme_id", themeid);
+        LogEvent(FIRE_EVENT.Change_Theme.ToString(), param);
     }
     #endregion
     #region Merged from LogHelper
@@ -32,21 +43,37 @@ public class AnalyticHelper {
     }
 
     public static void FireEvent(FIRE_EVENT type, Dictionary<string, object> data = null) {
+        Dictionary<string, object> param = GetDefaultParam();
+        if (data != null) {
+            foreach (KeyValuePair<string, object> pair in data) {
+                param[pair.Key] = pair.Value;
+            }
+        }
+        LogEvent(type.ToString(), param);
     }
 
     public static void FireNotifications(string id) {
+        Dictionary<string, object> param = GetDefaultParam(false);
+        param.Add("notification_id", id);
+        LogEvent(FIRE_EVENT.Notifications_Click.ToString(), param);
     }
     #endregion
 
     public static void FacebookLogin(LOGIN_TYPE type) {
+        Dictionary<string, object> param = GetDefaultParam();
+        param.Add("login_type", type.ToString());
+        LogEvent(FIRE_EVENT.Facebook_Login.ToString(), param);
     }
     public static void Rank_View(FIRE_EVENT type, string boardID) {
+        Dictionary<string, object> param = GetDefaultParam();
+        param.Add("board_id", boardID);
+        LogEvent(type.ToString(), param);
     }
 
     public static void LocalSongAdd(int type) {
         switch (type) {
-            case 1: break;
-            case 2: break;
+            case 1: FireEvent(FIRE_EVENT.LocalSong_Add); break;
+            case 2: FireEvent(FIRE_EVENT.LocalSong_Remove); break;
         }
     }
 
@@ -163,6 +190,9 @@ public class AnalyticHelper {
     #region Merged from ABTestHelper
 
     public static void ABTest() {
+        Dictionary<string, object> param = GetDefaultParam(false);
+        param.Add("group", Configuration.IsABTestNew() ? "new" : "old");
+        LogEvent("ab_test", param);
     }
 
     #endregion
@@ -209,6 +239,27 @@ public class AnalyticHelper {
         return param;
     }
     static void LogEvent(string name, Dictionary<string, object> param = null) {
+        List<Parameter> parameters = new List<Parameter>();
+        if (param != null) {
+            foreach (KeyValuePair<string, object> pair in param) {
+                if (pair.Value is int || pair.Value is long) {
+                    parameters.Add(new Parameter(pair.Key, Convert.ToInt64(pair.Value)));
+                } else if (pair.Value is float || pair.Value is double) {
+                    parameters.Add(new Parameter(pair.Key, Convert.ToDouble(pair.Value)));
+                } else {
+                    parameters.Add(new Parameter(pair.Key, pair.Value == null ? string.Empty : pair.Value.ToString()));
+                }
+            }
+        }
+        if (!isReady) {
+            queueData.Add(new KeyValuePair<string, Parameter[]>(name, parameters.ToArray()));
+            return;
+        }
+        foreach (KeyValuePair<string, Parameter[]> queued in queueData) {
+            FirebaseAnalytics.LogEvent(queued.Key, queued.Value);
+        }
+        queueData.Clear();
+        FirebaseAnalytics.LogEvent(name, parameters.ToArray());
     }
     #endregion
 

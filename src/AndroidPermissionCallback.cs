@@ -8,6 +8,8 @@ public class AndroidPermissionCallback {
     private event Action<string> OnPermissionDeniedAction;
 
     public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback) {
+        OnPermissionGrantedAction = onGrantedCallback;
+        OnPermissionDeniedAction = onDeniedCallback;
     }
 
     /// <summary>

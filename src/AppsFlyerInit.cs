@@ -10,5 +10,7 @@ public class AppsFlyerInit : MonoBehaviour
 
     void Start()
     {
+        AppsFlyer.initSDK(appsFlyerKey, iosAppId);
+        AppsFlyer.startSDK();
     }
 }

@@ -131,6 +131,7 @@ public class LocalizationManager : MonoBehaviour
                         localizedText.Add(grid[key_id, i], grid[id, i].Replace("\\n", "\n"));
                     }
                 }
+                isReady = true;
             }
             if (OnLanguageChange != null)
             {

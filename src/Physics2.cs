@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Drives the ball's forward motion, bounce timing, speed-up over the song and the trail effect.

@@ -23,15 +23,52 @@ public class UserEntry {
     public UserEntry() { }
 
     public UserEntry(DataSnapshot snapshot, string boardid, long rank) {
+        this.auId = snapshot.Key;
+        int score;
+        if (ParseInt(snapshot.Value, out score)) {
+            this.scores[boardid] = score;
+        }
+        this.ranks[boardid] = rank;
     }
 
     public UserEntry(FirebaseUser user, string fbId) {
+        this.auId = user.UserId;
+        this.name = user.DisplayName;
+        this.photoUrl = user.PhotoUrl != null ? user.PhotoUrl.ToString() : null;
+        this.fbId = fbId;
+        this.createdDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
     }
 
     public UserEntry(DataSnapshot snapshot) {
+        this.auId = snapshot.Key;
+        Bind(snapshot);
     }
 
     public void Bind(DataSnapshot snapshot) {
+        name = ReadString(snapshot, "name", name);
+        fbId = ReadString(snapshot, "fbId", fbId);
+        photoUrl = ReadString(snapshot, "photoUrl", photoUrl);
+        gameData = ReadString(snapshot, "gameData", gameData);
+        createdDate = ReadString(snapshot, "createdDate", createdDate);
+        lastDate = ReadString(snapshot, "lastDate", lastDate);
+        lang = ReadString(snapshot, "lang", lang);
+        version = ReadString(snapshot, "version", version);
+        foreach (DataSnapshot child in snapshot.Child("score").Children) {
+            int score;
+            if (ParseInt(child.Value, out score)) {
+                scores[child.Key] = score;
+            }
+        }
+    }
+
+    private static string ReadString(DataSnapshot snapshot, string key, string current) {
+        DataSnapshot child = snapshot.Child(key);
+        return child.Exists && !(child.Value is IDictionary<string, object>) ? child.Value.ToString() : current;
+    }
+
+    private static bool ParseInt(object value, out int result) {
+        string text = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+        return int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out result);
     }
 
     /// <summary>

@@ -1,0 +1,8 @@
+public interface GameSubscriber
+{
+    void gameStart();
+    void gameOver();
+    void gameContinue();
+    void offGame();
+    void onGame();
+}
