@@ -77,7 +77,8 @@ public class CoreUser : MonoBehaviour
         }
         if (read.Result.Exists)
         {
-            user = new UserEntry(read.Result);
+            user = new UserEntry(firebaseUser, token.UserId);
+            user.Bind(read.Result);
             user.RestoreGameData();
             AnalyticHelper.FacebookLogin(LOGIN_TYPE.Existing_User);
         }

@@ -93,7 +93,6 @@ public class LocalizationManager : MonoBehaviour
             }
 
             string key_name = defaultKey;
-            localizedText = new Dictionary<string, string>();
             supportedList = new List<string>();
             int key_id = 0;
             int id = 0;
@@ -122,6 +121,7 @@ public class LocalizationManager : MonoBehaviour
             }
             if (key_id >= 0 && id >= 0)
             {
+                localizedText = new Dictionary<string, string>();
                 for (int i = 0; i < grid.GetUpperBound(1); i++)
                 {
                     if (grid[key_id, i] != string.Empty)
@@ -137,7 +137,7 @@ public class LocalizationManager : MonoBehaviour
             {
                 OnLanguageChange();
             }
-            return true;
+            return id >= 0;
         }
         return false;
     }
