@@ -71,6 +71,7 @@ public static class Player
 
     public static void ContinueWithVideo()
     {
+        Host.Run(1f);
         UIController.ui.continueui.GetComponent<ContinueUI>().Continue_Click();
         Host.RunUntil(() => !UIController.ui.continueui.activeSelf && UIController.ui.gameui.activeSelf);
     }

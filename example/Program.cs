@@ -8,7 +8,7 @@ public static class Program
     public static void Main(string[] args)
     {
         string song = args.Length > 0 ? args[0] : "TrapHipHop.mp3";
-        int landings = args.Length > 1 ? int.Parse(args[1]) : 16;
+        int landings = args.Length > 1 ? int.Parse(args[1]) : 24;
         string data = Path.Combine(Path.GetTempPath(), "beatball-" + Guid.NewGuid().ToString("N"));
         Player.Boot(data);
         Console.WriteLine("Catalogue: " + string.Join(", ", RemoteFilesData.instance.songList.Keys));
@@ -34,7 +34,7 @@ public static class Program
         {
             Player.ContinueWithVideo();
             Player.Tap();
-            Player.Steer(GameController.controller.score + 4);
+            Player.Steer(GameController.controller.score + 8);
             Player.LetFall();
         }
         Host.Run(1f);

@@ -26,13 +26,13 @@ public class CatalogueTests
     // Starts the app again on the same device with remote settings that arrive before its first frame.
     static void Launch(string data, string url, string dataVersion, string languageVersion)
     {
-        Host.Reset(data);
-        Scenes.Register();
-        Host.LoadScene("Main");
-        RemoteVariables.ConfigPath = url + "data/songconfig.csv";
-        RemoteVariables.DataVersion = dataVersion;
-        RemoteVariables.LanguageVersion = languageVersion;
-        Assert.True(Host.RunUntil(() => SongList.instance != null && Files.IsReady()));
+        TestGame.Restart(data, () =>
+        {
+            RemoteVariables.ConfigPath = url + "data/songconfig.csv";
+            RemoteVariables.DataVersion = dataVersion;
+            RemoteVariables.LanguageVersion = languageVersion;
+        });
+        Assert.True(Files.IsReady());
         Host.Run(0.5f);
     }
 

@@ -206,12 +206,11 @@ public class RewardTests
     [InlineData(false, "IN", false)]
     public void AdNetworkIsChosenByCountryWhenEnabled(bool enabled, string country, bool secondary)
     {
-        string data = TestGame.Boot();
-        Host.Reset(data);
-        Host.LoadScene("Main");
-        RemoteVariables.EnablePokkt = enabled;
-        SuperpoweredSDK.instance.deviceCountry = country;
-        Host.Frame();
+        TestGame.Restart(TestGame.Boot(), () =>
+        {
+            RemoteVariables.EnablePokkt = enabled;
+            SuperpoweredSDK.instance.deviceCountry = country;
+        });
         AdsManager ads = AdsManager.instance;
         Assert.Same(secondary ? ads.secondaryAdn : ads.mainAdn, ads.adn);
     }

@@ -21,10 +21,18 @@ public static class TestGame
         return data;
     }
 
-    // Starts the app again on the same device: every object ends and the first scene is built anew.
-    public static void Restart(string data)
+    // Starts the app again on the same device: every object ends and the first scene is built anew;
+    // settings, when given, are what the remote settings say before the first frame.
+    public static void Restart(string data, Action settings = null)
     {
-        Player.Boot(data);
+        Host.Reset(data);
+        Scenes.Register();
+        Host.LoadScene("Main");
+        if (settings != null)
+        {
+            settings();
+        }
+        Host.RunUntil(() => SongList.instance != null && RemoteFilesData.instance.IsReady());
     }
 
     public static string Mp3(string name)
