@@ -18,8 +18,6 @@ public class CloudTests
     {
         TestGame.Boot();
         Db.SetValueAsync(null);
-        FirebaseAuth.DefaultInstance.SignOut();
-        FB.LogOut();
     }
 
     static string Photo()

@@ -26,8 +26,6 @@ namespace Facebook.Unity
 
         public static bool IsInitialized { get; private set; }
 
-        public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
-
         public static void Init(Action onInit = null)
         {
             IsInitialized = true;
@@ -47,11 +45,6 @@ namespace Facebook.Unity
                 result.AccessToken = AccessToken.CurrentAccessToken;
             }
             callback?.Invoke(result);
-        }
-
-        public static void LogOut()
-        {
-            AccessToken.CurrentAccessToken = null;
         }
     }
 

@@ -28,8 +28,6 @@ namespace Firebase.Auth
     public class FirebaseAuth
     {
         public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
-        public FirebaseUser CurrentUser { get; private set; }
-
         public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)
         {
             string fbId = AccessToken.IdOf(credential?.token);
@@ -38,18 +36,13 @@ namespace Firebase.Auth
                 return Task.FromException<FirebaseUser>(new Exception("The credential is not a Facebook access token."));
             }
             FB.Player p = FB.StandInPlayer != null && FB.StandInPlayer.id == fbId ? FB.StandInPlayer : null;
-            CurrentUser = new FirebaseUser
+            FirebaseUser user = new FirebaseUser
             {
                 UserId = "uid-" + fbId,
                 DisplayName = p?.name,
                 PhotoUrl = string.IsNullOrEmpty(p?.photoUrl) ? null : new Uri(p.photoUrl, UriKind.RelativeOrAbsolute)
             };
-            return Task.FromResult(CurrentUser);
-        }
-
-        public void SignOut()
-        {
-            CurrentUser = null;
+            return Task.FromResult(user);
         }
     }
 }

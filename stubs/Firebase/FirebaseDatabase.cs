@@ -127,8 +127,6 @@ namespace Firebase.Database
 
         public bool Exists { get { return Value != null; } }
 
-        public long ChildrenCount { get { return Value is Dictionary<string, object> d ? d.Count : 0; } }
-
         public IEnumerable<DataSnapshot> Children
         {
             get
@@ -145,11 +143,6 @@ namespace Firebase.Database
         {
             string[] segs = DatabaseReference.Split(path);
             return new DataSnapshot(segs.Length == 0 ? Key : segs[segs.Length - 1], At(Value, segs));
-        }
-
-        public bool HasChild(string path)
-        {
-            return Child(path).Exists;
         }
 
         internal static object At(object node, string[] segs)

@@ -39,7 +39,6 @@ public static class Host
         Engine.timed.Clear();
         Engine.loading = 0;
         pendingScene = null;
-        SceneManager.active = "";
         Time.Reset();
         Input.Reset();
         Physics.Reset();
@@ -68,7 +67,6 @@ public static class Host
         foreach (var g in Engine.objects.ToArray())
             if (!g.destroyed && g.transform.parentT == null && !g.keep)
                 Object.Destroy(g);
-        SceneManager.active = name;
         Engine.loading++;
         try
         {

@@ -190,7 +190,6 @@ public static class Random
 {
     static System.Random rng = new System.Random();
 
-    public static void InitState(int seed) => rng = new System.Random(seed);
     public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
     public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 
@@ -240,9 +239,6 @@ public class AnimationCurve
         float s = (v1 - v0) / (t1 - t0);
         return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
     }
-
-    public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) =>
-        new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 
     public float Evaluate(float t)
     {
@@ -298,12 +294,6 @@ public class Gradient
 
     public GradientColorKey[] colorKeys { get => (GradientColorKey[])colors.Clone(); set => colors = (GradientColorKey[])value.Clone(); }
     public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])alphas.Clone(); set => alphas = (GradientAlphaKey[])value.Clone(); }
-
-    public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-    {
-        this.colorKeys = colorKeys;
-        this.alphaKeys = alphaKeys;
-    }
 }
 
 public enum SystemLanguage

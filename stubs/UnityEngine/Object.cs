@@ -353,7 +353,7 @@ public class Transform : Component, IEnumerable
 
 public class RectTransform : Transform
 {
-    public Vector2 offsetMin, offsetMax, sizeDelta;
+    public Vector2 offsetMin;
 
     public Vector2 anchoredPosition
     {

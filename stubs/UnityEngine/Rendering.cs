@@ -59,7 +59,6 @@ public class CanvasRenderer : Component
 {
     float alpha = 1f;
     public void SetAlpha(float alpha) => this.alpha = alpha;
-    public float GetAlpha() => alpha;
 }
 
 public class Animator : Behaviour
