@@ -10,6 +10,18 @@ public static class Program
         string song = args.Length > 0 ? args[0] : "TrapHipHop.mp3";
         int landings = args.Length > 1 ? int.Parse(args[1]) : 24;
         string data = Path.Combine(Path.GetTempPath(), "beatball-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            Play(data, song, landings);
+        }
+        finally
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    static void Play(string data, string song, int landings)
+    {
         Player.Boot(data);
         Console.WriteLine("Catalogue: " + string.Join(", ", RemoteFilesData.instance.songList.Keys));
         if (!Player.OpenSong(song) || !SuperpoweredSDK.instance.IsReady())

@@ -22,8 +22,7 @@ public class CloudTests
 
     static string Photo()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
+        string dir = TestGame.TempDir();
         string file = Path.Combine(dir, "me.png");
         File.Copy(Path.Combine(Host.ProjectPath, "Resources", "ThemeDisk", "0.png"), file);
         return new Uri(file).AbsoluteUri;

@@ -12,9 +12,24 @@ using Xunit;
 // Starts the game as the host does, on a fresh device (empty persistent data), and serves files on 127.0.0.1.
 public static class TestGame
 {
+    static readonly string root = Path.Combine(Path.GetTempPath(), "beatball-tests");
+
+    static TestGame()
+    {
+        if (Directory.Exists(root))
+        {
+            Directory.Delete(root, true);
+        }
+    }
+
+    public static string TempDir()
+    {
+        return Directory.CreateDirectory(Path.Combine(root, Guid.NewGuid().ToString("N"))).FullName;
+    }
+
     public static string Boot()
     {
-        string data = Path.Combine(Path.GetTempPath(), "beatball-test-" + Guid.NewGuid().ToString("N"));
+        string data = TempDir();
         Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
         AnalyticHelper.queueData.Clear();
         Player.Boot(data);
