@@ -34,6 +34,11 @@ public class Configuration : MonoBehaviour
 
             sessionID = PlayerPrefs.GetInt("sessionID", 0) + 1;
             PlayerPrefs.SetInt("sessionID", sessionID);
+            if (!PlayerPrefs.HasKey("abtest_new"))
+            {
+                PlayerPrefs.SetInt("abtest_new", UnityEngine.Random.Range(0, 2));
+                AnalyticHelper.ABTest();
+            }
             isTutorial = PlayerPrefs.GetInt("PlayCount", 0) == 0;
         }
         else
@@ -170,5 +175,10 @@ public class Configuration : MonoBehaviour
     public static string GetGiftTime(string key)
     {
         return PlayerPrefs.GetString(key, DateTime.MinValue.ToString());
+    }
+
+    public static void SetGiftTime(string key)
+    {
+        PlayerPrefs.SetString(key, DateTime.Now.ToString());
     }
 }

@@ -171,10 +171,10 @@ public class CoreData : MonoBehaviour
         PlayerPrefs.SetInt("version" + song, version);
     }
 
-    // The grid phases with decoy copies; on unless "new_challenge" is set to 0.
+    // The grid phases with decoy copies are the new group's side of the A/B test.
     public static bool CheckNewChallenge()
     {
-        return PlayerPrefs.GetInt("new_challenge", 1) == 1;
+        return Configuration.IsABTestNew();
     }
 
     public static THEME_STATUS GetBallStatus(int id)

@@ -10,6 +10,11 @@ public class FreeVideo : MonoBehaviour
     void Awake()
     {
         instance = this;
+        if (ItweenShakeEffect.isShake())
+        {
+            type = FREEVIDEO_TYPE.HOURLY;
+            return;
+        }
         for (int i = 0; i < CoreData.ballCount; i++)
         {
             if (CoreData.GetBallStatus(i) == THEME_STATUS.LOCKED)
@@ -49,6 +54,14 @@ public class FreeVideo : MonoBehaviour
 
     public void Watch_Click()
     {
+        // The hourly gift needs no video.
+        if (type == FREEVIDEO_TYPE.HOURLY)
+        {
+            TopBar.instance.UpdateDiamond(Configuration.instance.diamondsVideoBonus, Income_Type.HOURLY_GIFT);
+            Configuration.SetGiftTime("hourlygift_time");
+            Close();
+            return;
+        }
         VIDEOREWARD reward = VIDEOREWARD.GETDIAMOND;
         if (type == FREEVIDEO_TYPE.BALL)
         {

@@ -222,6 +222,7 @@ public class RemoteFilesData : MonoBehaviour
 		string modifiedDateOnline = GetModifiedDate(configFileName);
 		if (modifiedDateOnline != null)
 		{
+			PlayerPrefs.SetString("Last-Modified-" + configFileName, modifiedDateOnline);
 			StartCoroutine(DownloadCSVData(configFileName));
 		}
 		else

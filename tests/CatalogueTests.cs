@@ -107,6 +107,10 @@ public class CatalogueTests
             server.LastModified = "Wed, 01 Jan 2025 00:00:00 GMT";
             Files.DownloadConfigFile();
             Assert.True(Host.RunUntil(() => Files.songList.ContainsKey(Remote)));
+            server.Put("data/songconfig.csv", Header + "Changed.mp3,Changed,100,0,0,OPEN,1");
+            Files.DownloadConfigFile();
+            Host.Run(0.5f);
+            Assert.False(Files.songList.ContainsKey("Changed.mp3"));
         }
     }
 

@@ -13,6 +13,7 @@ public class RewardTests
     static void Home()
     {
         TestGame.Boot();
+        Configuration.SetGiftTime("hourlygift_time");
         Host.RunUntil(Adn.isAdVideoAvailable);
     }
 
@@ -312,6 +313,13 @@ public class RewardTests
         Transform gift = TopBar.instance.freeIcon.transform;
         Transform icon = gift.Find("GiftIcon");
         GameObject badge = gift.Find("Badge").gameObject;
+        Host.Run(0.5f);
+        Assert.True(badge.activeSelf);
+        TopBar.instance.ShowFreeVideo();
+        Watch(FreeVideo.instance.Watch_Click);
+        Assert.Equal(10, CoreData.instance.GetDiamonds());
+        Assert.Equal("HOURLY_GIFT", Param("currency_income", "income_type"));
+        Assert.False(badge.activeSelf);
         PlayerPrefs.SetString("hourlygift_time", DateTime.Now.AddMinutes(-29).ToString());
         Host.Run(0.5f);
         Assert.False(badge.activeSelf);

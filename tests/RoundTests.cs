@@ -149,10 +149,17 @@ public class RoundTests
         Assert.True(Player.Steer(6) && Gc.game);
     }
 
-    [Fact]
-    public void MissShowsGameOverKeepsBestAndPacesTheInterstitial()
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(1, false)]
+    public void MissShowsGameOverKeepsBestAndPacesTheInterstitial(int abTestNew, bool interstitial)
     {
-        Play(() => CoreData.SetBestScore(50, Song));
+        // The A/B test's new group sees no interstitial before three songs are open or a star is won.
+        Play(() =>
+        {
+            CoreData.SetBestScore(50, Song);
+            PlayerPrefs.SetInt("abtest_new", abTestNew);
+        });
         Player.Steer(4);
         Fall();
         Assert.False(Ball.b.gameObject.activeSelf);
@@ -171,7 +178,7 @@ public class RoundTests
         Host.Run(RemoteVariables.AdsTime);
         Player.Tap();
         Fall();
-        Assert.True(TestGame.Logged("fad_impression"));
+        Assert.Equal(interstitial, TestGame.Logged("fad_impression"));
     }
 
     [Fact]
@@ -281,7 +288,7 @@ public class RoundTests
     {
         Play(() =>
         {
-            PlayerPrefs.SetInt("new_challenge", challenge);
+            PlayerPrefs.SetInt("abtest_new", challenge);
             RemoteVariables.Distance_Interval = 4;
         }, "Brooklyn_Heights.mp3");
         Player.Steer(7);
