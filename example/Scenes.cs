@@ -76,6 +76,9 @@ public static class Scenes
         fader.overlay.SetActive(false);
         fader.progressText = Label("Progress", fader.transform);
         Add<CoreUser>("CoreUser");
+        AppsFlyerInit flyer = Add<AppsFlyerInit>("AppsFlyer");
+        flyer.appsFlyerKey = "example-dev-key";
+        flyer.iosAppId = "0";
         SceneManager.LoadScene("Home");
     }
 

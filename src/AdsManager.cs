@@ -329,7 +329,7 @@ public class AdsManager : MonoBehaviour
 
     public void RewardedVideoAdSkipped()
     {
-        Util.ShowMessage("Rewared video was skipped!");
+        Util.ShowMessage("Rewarded video was skipped!");
         adn.cacheAdVideo();
         // Skipping while the continue screen is open cancels the continue offer.
         if (UIController.ui != null && UIController.ui.continueui.activeSelf)

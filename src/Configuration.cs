@@ -131,11 +131,6 @@ public class Configuration : MonoBehaviour
         return PlayerPrefs.GetString("language_id", string.Empty);
     }
 
-    public static void SetLanguageID(string id)
-    {
-        PlayerPrefs.SetString("language_id", id);
-    }
-
     public static string GetDataVersion()
     {
         return PlayerPrefs.GetString("data_version", RemoteVariables.DefaultDataVersion);

@@ -77,8 +77,9 @@ public class CoreUser : MonoBehaviour
         }
         if (read.Result.Exists)
         {
-            user = new UserEntry(firebaseUser, token.UserId);
-            user.Bind(read.Result);
+            user = new UserEntry(read.Result);
+            user.fbId = token.UserId;
+            user.photoUrl = firebaseUser.PhotoUrl != null ? firebaseUser.PhotoUrl.ToString() : null;
             user.RestoreGameData();
             AnalyticHelper.FacebookLogin(LOGIN_TYPE.Existing_User);
         }

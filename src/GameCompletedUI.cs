@@ -36,7 +36,7 @@ public class GameCompletedUI : MonoBehaviour
             TopBar.instance.UpdateDiamond(controller.diamond, Income_Type.COLLECT_DIAMOND);
         }
 
-        if (CoreUser.instance != null && CoreUser.instance.user != null)
+        if (CoreUser.instance != null && CoreUser.instance.user != null && !RemoteFilesData.instance.IsLocalSong(song.path))
         {
             int total = 0;
             foreach (string key in RemoteFilesData.instance.songList.Keys)
@@ -77,10 +77,5 @@ public class GameCompletedUI : MonoBehaviour
     {
         PlayerPrefs.SetInt("retry", PlayerPrefs.GetInt("retry", 0) + 1);
         Util.GoToGamePlay(CoreData.instance.GetCurrentSong().path);
-    }
-
-    public void Home_Click()
-    {
-        SceneFader.instance.FadeTo("Home", null);
     }
 }

@@ -47,7 +47,6 @@ public class UserEntry {
     public void Bind(DataSnapshot snapshot) {
         name = ReadString(snapshot, "name", name);
         fbId = ReadString(snapshot, "fbId", fbId);
-        photoUrl = ReadString(snapshot, "photoUrl", photoUrl);
         gameData = ReadString(snapshot, "gameData", gameData);
         createdDate = ReadString(snapshot, "createdDate", createdDate);
         lastDate = ReadString(snapshot, "lastDate", lastDate);

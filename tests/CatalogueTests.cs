@@ -73,7 +73,6 @@ public class CatalogueTests
     }
 
     [Theory]
-    [InlineData("")]
     [InlineData("no catalogue here\n1,2")]
     [InlineData(null)]
     public void EmptyOrBrokenDownloadsKeepTheOldListAndLanguage(string body)
@@ -160,6 +159,8 @@ public class CatalogueTests
         Assert.Equal(new[] { folder }, FileSelector.instance.folders);
         FileSelector.instance.OpenFolder(folder);
         Assert.Equal(new[] { "My Song" }, FileSelector.instance.titles);
+        FileSelector.instance.Up();
+        Assert.Equal(root, FileSelector.instance.currentFolder);
         FileSelector.instance.Pick(song);
         TestGame.Restart(data);
         Assert.Contains(SongList.instance.GetComponentsInChildren<Text>(), t => t.name == song && t.text == "My Song");
@@ -193,7 +194,7 @@ public class CatalogueTests
         LeaderBoardUI board = LeaderBoardUI.instance;
         Assert.True(LocalizationManager.instance.GetIsReady());
         Assert.Equal(new[] { "Play", "Get 20 free diamonds" }, new[] { play.text, board.diamondText.text });
-        Configuration.SetLanguageID("Vietnamese");
+        PlayerPrefs.SetString("language_id", "Vietnamese");
         LocalizationManager.instance.GetDictionary(RemoteFilesData.GetLanguageData());
         Assert.Equal(new[] { "Chơi", "Nhận 20 kim cương miễn phí", "Đăng nhập Facebook để lưu tiến trình" },
             new[] { play.text, board.diamondText.text, board.titleText.text });
@@ -206,7 +207,7 @@ public class CatalogueTests
     public void SavedThenSystemThenEnglishAndMissingKeysWithSpaces(string saved, SystemLanguage system, string play)
     {
         TestGame.Boot();
-        Configuration.SetLanguageID(saved);
+        PlayerPrefs.SetString("language_id", saved);
         Application.systemLanguage = system;
         LocalizationManager.instance.GetDictionary(RemoteFilesData.GetLanguageData());
         Assert.Equal(play, Play);

@@ -281,6 +281,19 @@ public class RoundTests
         Assert.False(Ball.b.ph.Jump());
     }
 
+    [Fact]
+    public void EarlyLandingIsRefusedAndCountsNothing()
+    {
+        Play();
+        Host.Frame();
+        Vector3 block = Player.NextBlock().obj.transform.position;
+        Ball.b.cTransform.position = block + new Vector3(0f, 0.5f, 0f);
+        Ball.b.ph.rb.velocity = Vector3.zero;
+        Host.Frame();
+        Assert.Equal(0, Gc.score);
+        Assert.Equal("0", TopBar.instance.scoreTextWhite.text);
+    }
+
     [Theory]
     [InlineData(1)]
     [InlineData(0)]
@@ -291,8 +304,11 @@ public class RoundTests
             PlayerPrefs.SetInt("abtest_new", challenge);
             RemoteVariables.Distance_Interval = 4;
         }, "Brooklyn_Heights.mp3");
+        int background = Array.FindIndex(Spawner.s.bgsIm, b => b.gameObject.activeSelf);
         Player.Steer(7);
         Host.RunUntil(() => Spawner.s.spawnCount >= 13);
+        // The background switches every Distance_Interval blocks after the first row.
+        Assert.True(Spawner.s.bgsIm[(background + 1) % Spawner.s.bgsIm.Length].gameObject.activeSelf);
         // Spawn 8 came in phase 1 (GRID3: two decoys), spawn 9 in phase 2 (GRID2: one), spawn 13 in phase 3 (NORMAL: none).
         Dictionary<int, int> decoys = new Dictionary<int, int>();
         foreach (Block c in Clones())

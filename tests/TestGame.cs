@@ -33,6 +33,8 @@ public static class TestGame
         Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
         AnalyticHelper.queueData.Clear();
         Player.Boot(data);
+        // The A/B group is drawn at first open; tests start in the old group unless they say otherwise.
+        PlayerPrefs.SetInt("abtest_new", 0);
         return data;
     }
 

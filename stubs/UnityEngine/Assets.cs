@@ -61,10 +61,10 @@ public static class Resources
                 break;
             case ".mat":
                 var m = new Material();
-                foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
+                foreach (var line in File.ReadAllLines(file).Where(l => l.Trim().Length > 0))
                 {
-                    int c = line.IndexOf(':');
-                    m.SetColor(c < 0 ? "_Color" : line.Substring(0, c).Trim(), (Color)Parse(line.Substring(c + 1), typeof(Color), null));
+                    var n = line.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                    m.color = new Color(n[0], n[1], n[2], n[3]);
                 }
                 a = m;
                 break;
@@ -95,32 +95,21 @@ public static class Resources
         {
             var root = new GameObject(name);
             var sets = new List<Action>();
-            foreach (var raw in File.ReadAllLines(file))
+            foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
-                var line = raw.Trim();
-                if (line.Length == 0 || line[0] == '#')
-                    continue;
                 int eq = line.IndexOf('=');
-                var left = eq < 0 ? line : line.Substring(0, eq);
-                var value = eq < 0 ? null : line.Substring(eq + 1).Trim();
-                int colon = left.IndexOf(':');
-                var go = colon < 0 ? root : Child(root, left.Substring(0, colon).Trim());
-                var spec = left.Substring(colon + 1).Trim();
-                if (spec.Length == 0)
-                    continue;
-                if (value == null)
-                    go.AddComponent(FindType(spec));
-                else if (spec == "active")
-                    go.active = bool.Parse(value);
-                else if (spec == "tag")
-                    go.tag = value;
-                else
+                if (eq >= 0)
                 {
+                    var spec = line.Substring(0, eq).Trim();
+                    var child = line.Substring(eq + 1).Trim().TrimStart('@');
                     int dot = spec.LastIndexOf('.');
-                    var type = FindType(spec.Substring(0, dot));
-                    var comp = go.GetComponent(type) ?? go.AddComponent(type);
-                    sets.Add(() => SetMember(comp, spec.Substring(dot + 1), value, root));
+                    var comp = root.GetComponent(FindType(spec.Substring(0, dot)));
+                    sets.Add(() => SetMember(comp, spec.Substring(dot + 1), child, root));
+                    continue;
                 }
+                int colon = line.IndexOf(':');
+                var go = colon < 0 ? root : Child(root, line.Substring(0, colon).Trim());
+                go.AddComponent(FindType(line.Substring(colon + 1).Trim()));
             }
             foreach (var s in sets)
                 s();
@@ -132,18 +121,13 @@ public static class Resources
         }
     }
 
-    static GameObject Child(GameObject root, string path)
+    static GameObject Child(GameObject root, string name)
     {
-        var t = root.transform;
-        foreach (var part in path.Split('/').Where(p => p.Length > 0))
+        var t = root.transform.Find(name);
+        if ((object)t == null)
         {
-            var next = t.Find(part);
-            if ((object)next == null)
-            {
-                next = new GameObject(part).transform;
-                next.Link(t);
-            }
-            t = next;
+            t = new GameObject(name).transform;
+            t.Link(root.transform);
         }
         return t.gameObject;
     }
@@ -157,57 +141,24 @@ public static class Resources
                 try { return a.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
             }).ToArray();
-            t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+            t = all.FirstOrDefault(x => x.FullName == name);
             types[name] = t ?? throw new InvalidOperationException("Prefab: no component type named '" + name + "'");
         }
         return t;
     }
 
-    static void SetMember(Component c, string member, string value, GameObject root)
+    static void SetMember(Component c, string member, string child, GameObject root)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (var t = c.GetType(); t != null; t = t.BaseType)
         {
             if (t.GetField(member, flags) is FieldInfo f)
             {
-                f.SetValue(c, Parse(value, f.FieldType, root));
-                return;
-            }
-            if (t.GetProperty(member, flags) is PropertyInfo p && p.CanWrite)
-            {
-                p.SetValue(c, Parse(value, p.PropertyType, root));
+                f.SetValue(c, root.transform.Find(child)?.gameObject.GetComponent(f.FieldType));
                 return;
             }
         }
         throw new InvalidOperationException("Prefab: no member '" + member + "' on " + c.GetType());
-    }
-
-    static object Parse(string v, Type t, GameObject root)
-    {
-        v = v.Trim();
-        if (t.IsArray)
-        {
-            var parts = v.Length == 0 ? new string[0] : v.Split(';');
-            var a = Array.CreateInstance(t.GetElementType(), parts.Length);
-            for (int i = 0; i < parts.Length; i++)
-                a.SetValue(Parse(parts[i], t.GetElementType(), root), i);
-            return a;
-        }
-        if (v.StartsWith("@"))
-        {
-            var go = v.Length == 1 ? root : root.transform.Find(v.Substring(1))?.gameObject;
-            return t == typeof(GameObject) ? go : go?.GetComponent(t);
-        }
-        if (t.IsEnum)
-            return Enum.Parse(t, v);
-        if (t == typeof(Color) || t == typeof(Vector3) || t == typeof(Vector2))
-        {
-            var n = v.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-            if (t == typeof(Color))
-                return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1);
-            return t == typeof(Vector2) ? new Vector2(n[0], n[1]) : (object)new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
-        }
-        return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
     }
 }
 
@@ -215,10 +166,8 @@ public class TextAsset : Object
 {
     readonly byte[] data;
 
-    public TextAsset(string text) => data = Encoding.UTF8.GetBytes(text);
     internal TextAsset(byte[] bytes) => data = bytes;
     public string text => Decode(data);
-    public byte[] bytes => data;
 
     internal static string Decode(byte[] b)
     {
@@ -239,9 +188,8 @@ public class Material : Object
         colors = new Dictionary<string, Color>(source.colors);
     }
 
-    public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+    public Color color { get => colors["_Color"]; set => SetColor("_Color", value); }
     public void SetColor(string name, Color value) => colors[name] = value;
-    public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
 }
 
 public class Texture2D : Object
@@ -257,7 +205,6 @@ public class Texture2D : Object
 
     public int width { get; }
     public int height { get; }
-    public Color[] GetPixels() => (Color[])px.Clone();
 
     public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
     {
@@ -273,7 +220,7 @@ public class Texture2D : Object
             px[y * width + x] = color;
     }
 
-    public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+    public void Apply() { }
 
     internal static Texture2D Decode(byte[] data)
     {
@@ -299,15 +246,12 @@ public class Texture2D : Object
 
 public class Sprite : Object
 {
-    public Texture2D texture { get; private set; }
-    public Rect rect { get; private set; }
-
-    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
     {
         if (texture == null || rect.x < 0 || rect.y < 0 || rect.x + rect.width > texture.width || rect.y + rect.height > texture.height)
             throw new ArgumentException("Could not create sprite (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height + ") from a "
                 + (texture == null ? "null" : texture.width + "x" + texture.height) + " texture.");
-        return new Sprite { texture = texture, rect = rect, name = "" };
+        return new Sprite { name = "" };
     }
 }
 

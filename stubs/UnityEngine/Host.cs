@@ -3,9 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine;
 
@@ -36,14 +34,12 @@ public static class Host
         Engine.colliders.Clear();
         Engine.routines.Clear();
         Engine.deferred.Clear();
-        Engine.timed.Clear();
         Engine.loading = 0;
         pendingScene = null;
         Time.Reset();
         Input.Reset();
         Physics.Reset();
         Screen.width = 720;
-        Screen.height = 1280;
         Application.targetFrameRate = -1;
         Application.systemLanguage = SystemLanguage.English;
         Application.persistentDataPath = persistentDataPath ?? Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
@@ -79,8 +75,9 @@ public static class Host
         }
     }
 
-    public static void Frame(float dt = 1f / 60f)
+    public static void Frame()
     {
+        const float dt = 1f / 60f;
         WWW.WaitPending(dt);
         Time.Advance(dt);
         Input.BeginFrame();
@@ -90,14 +87,13 @@ public static class Host
         Physics.Step(Time.deltaTime);
         Engine.CallAll("Update");
         Engine.RunCoroutines();
-        Engine.DestroyTimed();
         Input.EndFrame();
     }
 
-    public static void Run(float seconds, float dt = 1f / 60f)
+    public static void Run(float seconds)
     {
-        for (int i = (int)Math.Round(seconds / dt); i > 0; i--)
-            Frame(dt);
+        for (int i = (int)Math.Round(seconds / (1f / 60f)); i > 0; i--)
+            Frame();
     }
 
     public static bool RunUntil(Func<bool> done, float maxSeconds = 30f)
@@ -133,7 +129,6 @@ public static class Time
     internal static double now, real;
     public static float time => (float)now;
     public static float deltaTime { get; private set; }
-    public static float unscaledDeltaTime { get; private set; }
     public static float realtimeSinceStartup => (float)real;
     public static int frameCount { get; private set; }
     public static float timeScale { get; set; } = 1f;
@@ -141,7 +136,6 @@ public static class Time
     internal static void Advance(float dt)
     {
         frameCount++;
-        unscaledDeltaTime = dt;
         real += dt;
         deltaTime = dt * timeScale;
         now += deltaTime;
@@ -150,7 +144,7 @@ public static class Time
     internal static void Reset()
     {
         now = real = 0;
-        deltaTime = unscaledDeltaTime = 0;
+        deltaTime = 0;
         frameCount = 0;
         timeScale = 1f;
     }
@@ -185,15 +179,14 @@ public static class Input
 public static class Screen
 {
     public static int width { get; set; } = 720;
-    public static int height { get; set; } = 1280;
 }
 
 public static class Application
 {
     static string persistent, data, streaming;
     public static int targetFrameRate { get; set; } = -1;
-    public static string identifier { get; set; } = "com.example.beatball";
-    public static string version { get; set; } = "1.0";
+    public static string identifier { get; } = "com.example.beatball";
+    public static string version { get; } = "1.0";
     public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
     public static string persistentDataPath

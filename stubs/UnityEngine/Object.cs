@@ -25,7 +25,6 @@ public class Object
     }
 
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => !Dead(o);
     public override bool Equals(object o) => o is Object x ? this == x : o == null && destroyed;
     public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
     public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -47,16 +46,7 @@ public class Object
             o.destroyed = true;
     }
 
-    public static void Destroy(Object o, float t)
-    {
-        if (t <= 0)
-            Destroy(o);
-        else
-            Engine.timed.Add((Time.now + t, o));
-    }
-
     public static void DestroyObject(Object o) => Destroy(o);
-    public static void DestroyObject(Object o, float t) => Destroy(o, t);
 
     public static void DontDestroyOnLoad(Object o)
     {
@@ -65,12 +55,8 @@ public class Object
             g.transform.root.gameObject.keep = true;
     }
 
-    public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, true, null, null);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false, null, null);
-    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays, null, null);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, true, position, rotation);
-    public static Object Instantiate(Object original) => Engine.Clone(original, null, true, null, null);
-    public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, null, null);
+    public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
+    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
 }
 
 public sealed class GameObject : Object
@@ -79,9 +65,7 @@ public sealed class GameObject : Object
     internal bool active = true, inert, keep;
     public string tag = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
-
-    public GameObject(string name, params Type[] components)
+    public GameObject(string name)
     {
         this.name = name;
         inert = Engine.makingAsset;
@@ -89,15 +73,12 @@ public sealed class GameObject : Object
             Engine.objects.Add(this);
         transform = new Transform();
         Engine.Attach(this, transform);
-        foreach (var t in components)
-            AddComponent(t);
     }
 
     public Transform transform { get; private set; }
     public GameObject gameObject => this;
     public bool activeSelf => active;
     public bool activeInHierarchy => active && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy);
-    public bool CompareTag(string t) => tag == t;
 
     public void SetActive(bool value)
     {
@@ -143,7 +124,7 @@ public sealed class GameObject : Object
     }
 
     public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-    public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+    public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
     public T[] GetComponentsInChildren<T>(bool includeInactive = false)
     {
@@ -169,12 +150,9 @@ public class Component : Object
 
     public GameObject gameObject => go;
     public Transform transform => go.transform;
-    public string tag { get => go.tag; set => go.tag = value; }
     public override string name { get => go.name; set => go.name = value; }
-    public bool CompareTag(string t) => go.tag == t;
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type type) => go.GetComponent(type);
-    public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+    public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     internal virtual void ActiveChanged(bool active) { }
     internal virtual void AfterCopy() { }
@@ -263,11 +241,10 @@ public class MonoBehaviour : Behaviour
             c.done = true;
     }
 
-    public void StopCoroutine(IEnumerator routine) => Engine.routines.Where(c => c.routine == routine).ToList().ForEach(c => c.done = true);
     public void StopAllCoroutines() => Engine.routines.Where(c => c.owner == this).ToList().ForEach(c => c.done = true);
 }
 
-public class Transform : Component, IEnumerable
+public class Transform : Component
 {
     internal Transform parentT;
     internal List<Transform> children = new List<Transform>();
@@ -275,7 +252,7 @@ public class Transform : Component, IEnumerable
     public Quaternion localRotation = Quaternion.identity;
     public Vector3 localScale = Vector3.one;
 
-    public Transform parent { get => parentT; set => SetParent(value); }
+    public Transform parent => parentT;
     public Transform root => parentT == null ? this : parentT.root;
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
@@ -293,7 +270,7 @@ public class Transform : Component, IEnumerable
         set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
     }
 
-    internal static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x == 0 ? 0 : a.x / s.x, s.y == 0 ? 0 : a.y / s.y, s.z == 0 ? 0 : a.z / s.z);
+    static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x == 0 ? 0 : a.x / s.x, s.y == 0 ? 0 : a.y / s.y, s.z == 0 ? 0 : a.z / s.z);
 
     public Transform Find(string path)
     {
@@ -306,8 +283,6 @@ public class Transform : Component, IEnumerable
         }
         return t;
     }
-
-    public void SetParent(Transform p) => SetParent(p, true);
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
@@ -347,8 +322,6 @@ public class Transform : Component, IEnumerable
         else
             rotation = q * rotation;
     }
-
-    public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 }
 
 public class RectTransform : Transform
@@ -362,21 +335,19 @@ public class RectTransform : Transform
     }
 }
 
-public class YieldInstruction { }
-
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds
 {
     internal float seconds;
     public WaitForSeconds(float seconds) => this.seconds = seconds;
 }
 
-public class WaitForSecondsRealtime : YieldInstruction
+public class WaitForSecondsRealtime
 {
     internal float seconds;
     public WaitForSecondsRealtime(float time) => seconds = time;
 }
 
-public sealed class Coroutine : YieldInstruction
+public sealed class Coroutine
 {
     internal IEnumerator routine;
     internal MonoBehaviour owner;
@@ -388,7 +359,6 @@ public sealed class Coroutine : YieldInstruction
 
 public static class Debug
 {
-    public static void Log(object message) => Console.Error.WriteLine(message);
     public static void LogError(object message) => Engine.Report(new Exception(message?.ToString()));
 }
 
@@ -400,7 +370,6 @@ static class Engine
     internal static List<Collider> colliders = new List<Collider>();
     internal static List<Coroutine> routines = new List<Coroutine>();
     internal static List<Component> deferred = new List<Component>();
-    internal static List<(double at, Object o)> timed = new List<(double, Object)>();
     internal static int loading;
     internal static bool makingAsset;
     static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -612,15 +581,7 @@ static class Engine
                 m.Call(method, arg);
     }
 
-    internal static void DestroyTimed()
-    {
-        var due = timed.Where(x => x.at <= Time.now).ToList();
-        timed.RemoveAll(due.Contains);
-        foreach (var x in due)
-            Object.Destroy(x.o);
-    }
-
-    internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+    internal static Object Clone(Object original, Transform parent)
     {
         if ((object)original == null)
             throw new ArgumentException("The Object you want to instantiate is null.");
@@ -646,20 +607,12 @@ static class Engine
         Transform rt = root.transform, st = src.transform;
         if (parent == null)
         {
-            rt.localPosition = pos ?? st.position;
-            rt.localRotation = rot ?? st.rotation;
+            rt.localPosition = st.position;
+            rt.localRotation = st.rotation;
             rt.localScale = st.lossyScale;
         }
         else
-        {
             rt.Link(parent);
-            if (worldStays)
-            {
-                rt.position = st.position;
-                rt.rotation = st.rotation;
-                rt.localScale = Transform.Div(st.lossyScale, parent.lossyScale);
-            }
-        }
         RefreshTree(root);
         return original is Component oc ? (Object)map[oc] : root;
     }

@@ -25,8 +25,6 @@ public static class Physics
         var bodies = Engine.bodies.Where(Live).ToArray();
         foreach (var b in bodies)
         {
-            if (b.isKinematic)
-                continue;
             if (b.useGravity)
                 b.velocity += gravity * dt;
             b.transform.position += b.velocity * dt;
@@ -68,22 +66,22 @@ public static class Physics
 
     static bool Touch(SphereCollider s, Collider c, Rigidbody body)
     {
-        Vector3 p = s.WorldCenter, sc = s.transform.lossyScale;
+        Vector3 p = s.transform.position, sc = s.transform.lossyScale;
         float r = s.radius * Mathf.Max(Mathf.Abs(sc.x), Mathf.Max(Mathf.Abs(sc.y), Mathf.Abs(sc.z)));
         if (c is SphereCollider o)
         {
             Vector3 os = o.transform.lossyScale;
             float or = o.radius * Mathf.Max(Mathf.Abs(os.x), Mathf.Max(Mathf.Abs(os.y), Mathf.Abs(os.z)));
-            return Vector3.Distance(p, o.WorldCenter) <= r + or + 1e-4f;
+            return Vector3.Distance(p, o.transform.position) <= r + or + 1e-4f;
         }
         if (!(c is BoxCollider box))
             return false;
-        Vector3 bc = box.WorldCenter, ls = box.transform.lossyScale;
+        Vector3 bc = box.transform.position, ls = box.transform.lossyScale;
         var h = new Vector3(Mathf.Abs(box.size.x * ls.x), Mathf.Abs(box.size.y * ls.y), Mathf.Abs(box.size.z * ls.z)) / 2;
         var q = new Vector3(Mathf.Clamp(p.x, bc.x - h.x, bc.x + h.x), Mathf.Clamp(p.y, bc.y - h.y, bc.y + h.y), Mathf.Clamp(p.z, bc.z - h.z, bc.z + h.z));
         if ((p - q).sqrMagnitude > (r + 1e-4f) * (r + 1e-4f))
             return false;
-        if (s.isTrigger || c.isTrigger || body.isKinematic)
+        if (s.isTrigger || c.isTrigger)
             return true;
         Vector3 v = body.velocity, d = p - bc, move = Vector3.zero;
         if (d.y >= 0)
@@ -120,14 +118,11 @@ public class Rigidbody : Component
 {
     public Vector3 velocity;
     public bool useGravity = true;
-    public bool isKinematic;
 }
 
 public class Collider : Behaviour
 {
     public bool isTrigger;
-    public Vector3 center;
-    internal Vector3 WorldCenter => transform.position + Vector3.Scale(center, transform.lossyScale);
 }
 
 public class BoxCollider : Collider

@@ -8,16 +8,6 @@ public class Renderer : Behaviour
     Material shared;
     bool owned;
 
-    public Material sharedMaterial
-    {
-        get => shared;
-        set
-        {
-            shared = value;
-            owned = false;
-        }
-    }
-
     public Material material
     {
         get
@@ -29,7 +19,11 @@ public class Renderer : Behaviour
             }
             return shared;
         }
-        set => sharedMaterial = value;
+        set
+        {
+            shared = value;
+            owned = false;
+        }
     }
 
     internal override void AfterCopy() => owned = false;
@@ -39,7 +33,6 @@ public class MeshRenderer : Renderer { }
 
 public class SpriteRenderer : Renderer
 {
-    public Sprite sprite;
     public Color color = Color.white;
 }
 
@@ -52,46 +45,26 @@ public class Light : Behaviour
 public class TextMesh : Component
 {
     public string text = "";
-    public Color color = Color.white;
 }
 
 public class CanvasRenderer : Component
 {
-    float alpha = 1f;
-    public void SetAlpha(float alpha) => this.alpha = alpha;
+    public void SetAlpha(float alpha) { }
 }
 
 public class Animator : Behaviour
 {
-    public string playedState;
-    public int playCount;
-
-    public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-    {
-        playedState = stateName;
-        playCount++;
-    }
+    public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 }
 
 public class Animation : Behaviour
 {
-    public int playCount;
-    public bool isPlaying { get; private set; }
-
-    public bool Play()
-    {
-        isPlaying = true;
-        playCount++;
-        return true;
-    }
-
-    public void Stop() => isPlaying = false;
+    public bool Play() => true;
 }
 
 public class ParticleSystem : Component
 {
     bool playing;
-    internal bool playOnAwake = true;
     internal int maxParticles = 1000;
     internal MinMaxCurve startLifetime = 5f, rateOverTime = 10f, rateOverDistance = 0f, size = 1f;
     internal MinMaxGradient color = new MinMaxGradient(new Gradient());
@@ -103,24 +76,23 @@ public class ParticleSystem : Component
     public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule { ps = this };
     public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule { ps = this };
     public ShapeModule shape => new ShapeModule { ps = this };
-    public void Play(bool withChildren = true) => Each(withChildren, p => p.playing = true);
-    public void Stop(bool withChildren = true) => Each(withChildren, p => p.playing = false);
-    public void Clear(bool withChildren = true) { }
+    public void Play() => Each(p => p.playing = true);
+    public void Stop() => Each(p => p.playing = false);
+    public void Clear() { }
 
-    void Each(bool withChildren, Action<ParticleSystem> a)
+    void Each(Action<ParticleSystem> a)
     {
-        foreach (var p in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
+        foreach (var p in GetComponentsInChildren<ParticleSystem>(true))
             a(p);
     }
 
-    internal override void ActiveChanged(bool active) => playing = active && playOnAwake;
+    internal override void ActiveChanged(bool active) => playing = active;
 
     public struct MainModule
     {
         internal ParticleSystem ps;
         public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
         public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
-        public bool playOnAwake { get => ps.playOnAwake; set => ps.playOnAwake = value; }
     }
 
     public struct EmissionModule
@@ -151,19 +123,8 @@ public class ParticleSystem : Component
     public struct MinMaxCurve
     {
         public float constant;
-        public AnimationCurve curve;
 
-        public MinMaxCurve(float constant)
-        {
-            this.constant = constant;
-            curve = null;
-        }
-
-        public MinMaxCurve(float multiplier, AnimationCurve curve)
-        {
-            constant = multiplier;
-            this.curve = curve;
-        }
+        public MinMaxCurve(float constant) => this.constant = constant;
 
         public float curveMultiplier { get => constant; set => constant = value; }
         public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
@@ -172,21 +133,7 @@ public class ParticleSystem : Component
     public struct MinMaxGradient
     {
         public Gradient gradient;
-        public Color color;
 
-        public MinMaxGradient(Gradient gradient)
-        {
-            this.gradient = gradient;
-            color = Color.white;
-        }
-
-        public MinMaxGradient(Color color)
-        {
-            gradient = null;
-            this.color = color;
-        }
-
-        public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
-        public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        public MinMaxGradient(Gradient gradient) => this.gradient = gradient;
     }
 }
