@@ -282,6 +282,25 @@ public class RoundTests
     }
 
     [Fact]
+    public void MovingBlockSweepsWithinHalfTheMaxDistance()
+    {
+        TestGame.Boot();
+        Player.OpenSong(Song);
+        PlatformJoker block = Player.NextBlock().pj;
+        block.Moving(true);
+        float min = float.MaxValue, max = float.MinValue;
+        Host.RunUntil(() =>
+        {
+            min = Mathf.Min(min, block.transform.position.x);
+            max = Mathf.Max(max, block.transform.position.x);
+            return false;
+        }, RemoteVariables.Block_MovingTime * 2f);
+        float half = RemoteVariables.Block_MaxDistance / 2f;
+        Assert.InRange(min, -half - 0.01f, -half + 0.1f);
+        Assert.InRange(max, half - 0.1f, half + 0.01f);
+    }
+
+    [Fact]
     public void EarlyLandingIsRefusedAndCountsNothing()
     {
         Play();
