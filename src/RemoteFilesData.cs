@@ -154,7 +154,7 @@ public class RemoteFilesData : MonoBehaviour
 	}
 
     //download CSV
-    IEnumerator DownloadCSVData(string fileName)
+    IEnumerator DownloadCSVData(string fileName, string modifiedDate = null)
     {
         WWW www = new WWW(RemotePath(fileName));
         yield return www;
@@ -176,6 +176,10 @@ public class RemoteFilesData : MonoBehaviour
 					}
 					SaveFile(www.text, fileName);
 					Configuration.SetDataVersion(RemoteVariables.DataVersion);
+					if (modifiedDate != null)
+					{
+						PlayerPrefs.SetString("Last-Modified-" + fileName, modifiedDate);
+					}
 				}
 			}
 
@@ -222,8 +226,7 @@ public class RemoteFilesData : MonoBehaviour
 		string modifiedDateOnline = GetModifiedDate(configFileName);
 		if (modifiedDateOnline != null)
 		{
-			PlayerPrefs.SetString("Last-Modified-" + configFileName, modifiedDateOnline);
-			StartCoroutine(DownloadCSVData(configFileName));
+			StartCoroutine(DownloadCSVData(configFileName, modifiedDateOnline));
 		}
 		else
 		{

@@ -104,6 +104,10 @@ public class CatalogueTests
             Host.Run(0.5f);
             Assert.False(Files.songList.ContainsKey(Remote));
             server.LastModified = "Wed, 01 Jan 2025 00:00:00 GMT";
+            server.FailingGets = 1;
+            Files.DownloadConfigFile();
+            Host.Run(0.5f);
+            Assert.False(Files.songList.ContainsKey(Remote));
             Files.DownloadConfigFile();
             Assert.True(Host.RunUntil(() => Files.songList.ContainsKey(Remote)));
             server.Put("data/songconfig.csv", Header + "Changed.mp3,Changed,100,0,0,OPEN,1");

@@ -63,12 +63,13 @@ public static class TestGame
     }
 }
 
-// A file server on 127.0.0.1: path -> body; a missing path answers 404.
+// A file server on 127.0.0.1: path -> body; a missing path answers 404, and the next FailingGets downloads 503.
 public sealed class TestServer : IDisposable
 {
     readonly HttpListener listener = new HttpListener();
     public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
     public string LastModified;
+    public int FailingGets;
     public readonly string Url;
 
     public TestServer()
@@ -95,7 +96,12 @@ public sealed class TestServer : IDisposable
             HttpListenerContext c;
             try { c = listener.GetContext(); } catch { return; }
             byte[] body;
-            if (Files.TryGetValue(c.Request.Url.AbsolutePath.TrimStart('/'), out body))
+            if (c.Request.HttpMethod == "GET" && FailingGets > 0)
+            {
+                FailingGets--;
+                c.Response.StatusCode = 503;
+            }
+            else if (Files.TryGetValue(c.Request.Url.AbsolutePath.TrimStart('/'), out body))
             {
                 if (LastModified != null) c.Response.AddHeader("Last-Modified", LastModified);
                 c.Response.ContentLength64 = body.Length;
