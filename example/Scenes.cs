@@ -118,6 +118,8 @@ public static class Scenes
         leader.diamondText = Label("FreeDiamonds", board);
 
         Add<SongList>("SongList", canvas);
+        Add<BallList>("BallList", canvas);
+        Add<ThemeList>("ThemeList", canvas);
 
         Transform gift = Obj("Gift", canvas).transform;
         bar.freeIcon = gift.gameObject;

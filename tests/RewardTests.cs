@@ -28,11 +28,6 @@ public class RewardTests
         return TopBar.instance.transform.parent.GetComponentsInChildren<MessagePopup>().Select(m => m.GetComponent<Text>().text).ToArray();
     }
 
-    static T Panel<T>() where T : Component
-    {
-        return new GameObject(typeof(T).Name).AddComponent<T>();
-    }
-
     static Transform Row(string song)
     {
         return SongList.instance.transform.Find(song);
@@ -53,14 +48,14 @@ public class RewardTests
         Assert.True(FreeVideo.instance == null);
         Assert.Equal("1", Param("item_buy", "item_id"));
 
-        BallList balls = Panel<BallList>();
+        BallList balls = BallList.instance;
         balls.selectedBall = 3;
         Watch(balls.Video_Click);
         Assert.Equal(3, CoreData.GetSelectedBall());
         Assert.Equal(THEME_STATUS.CURRENT, CoreData.GetBallStatus(3));
         Assert.Equal(THEME_STATUS.OPENED, CoreData.GetBallStatus(0));
 
-        ThemeList themes = Panel<ThemeList>();
+        ThemeList themes = ThemeList.instance;
         themes.selectedTheme = 2;
         Watch(themes.Video_Click);
         Assert.Equal(THEME_STATUS.CURRENT, CoreData.GetThemeStatus(2));
@@ -122,7 +117,7 @@ public class RewardTests
     public void UnavailableVideoRetriesOnceThenSaysSoAndSkippedVideoGivesNothing()
     {
         Home();
-        BallList balls = Panel<BallList>();
+        BallList balls = BallList.instance;
         balls.selectedBall = 2;
         Adn.skipNextVideo = Adn.failLoads = true;
         Watch(balls.Video_Click);

@@ -38,7 +38,10 @@ public class RoundTests
     [Fact]
     public void TapStartsMusicAndFirstJump()
     {
+        AppsFlyer.started = false;
         TestGame.Boot();
+        Assert.True(AppsFlyer.started);
+        Assert.Equal("example-dev-key", AppsFlyer.devKey);
         Assert.True(Player.OpenSong(Song));
         Assert.Equal(Song, CoreData.instance.GetCurrentSong().path);
         Assert.True(Ui.gameui.activeSelf);

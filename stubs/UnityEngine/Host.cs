@@ -81,6 +81,7 @@ public static class Host
         WWW.WaitPending(dt);
         Time.Advance(dt);
         Input.BeginFrame();
+        Engine.StartPass();
         if (pendingScene != null)
             LoadScene(pendingScene);
         Engine.StartPass();
