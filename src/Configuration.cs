@@ -74,6 +74,10 @@ public class Configuration : MonoBehaviour
             PlayerPrefs.SetFloat("Session_Duration", Time.realtimeSinceStartup);
             PlayerPrefs.SetFloat("Session_Play", playDuration);
             PlayerPrefs.Save();
+            if (CoreUser.instance != null && CoreUser.instance.user != null)
+            {
+                CoreUser.instance.user.Backup();
+            }
         }
     }
 

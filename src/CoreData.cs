@@ -141,7 +141,8 @@ public class CoreData : MonoBehaviour
     public static SONGTYPE GetSongType(string path, string defaultType)
     {
         SONGTYPE type;
-        System.Enum.TryParse(PlayerPrefs.GetString(path, defaultType), true, out type);
+        string stored = PlayerPrefs.GetString(path, string.Empty);
+        System.Enum.TryParse(stored == string.Empty ? defaultType : stored, true, out type);
         return type;
     }
 

@@ -94,6 +94,10 @@ public class CoreUser : MonoBehaviour
         {
             TopBar.instance.diamiondText.text = CoreData.instance.GetDiamonds().ToString();
         }
+        if (SongList.instance != null)
+        {
+            SongList.instance.ShowSongs();
+        }
         if (LeaderBoardUI.instance != null)
         {
             LeaderBoardUI.instance.SetProfilePhoto(user.photoUrl);

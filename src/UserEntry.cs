@@ -37,6 +37,17 @@ public class UserEntry {
         this.photoUrl = user.PhotoUrl != null ? user.PhotoUrl.ToString() : null;
         this.fbId = fbId;
         this.createdDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        int total = 0;
+        foreach (Item song in RemoteFilesData.instance.songList.Values) {
+            int best = CoreData.GetBestScore(song.path);
+            if (best > 0) {
+                this.scores[Util.SongToBoardId(song.path)] = best;
+                total += best;
+            }
+        }
+        if (total > 0) {
+            this.scores["Total"] = total;
+        }
     }
 
     public UserEntry(DataSnapshot snapshot) {

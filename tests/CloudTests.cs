@@ -7,6 +7,7 @@ using Facebook.Unity;
 using Firebase.Auth;
 using Firebase.Database;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Sign-in with Facebook, cloud save and leaderboards (issue 8).
@@ -73,19 +74,31 @@ public class CloudTests
     }
 
     [Fact]
-    public void NewPlayerRecordIsCreatedAndBackedUp()
+    public void ProgressBeforeAndAfterSignInReachesANewPhone()
     {
         Boot();
-        CoreData.instance.SetDiamonds(42);
+        CoreData.OpenSong("Brooklyn_Heights.mp3");
+        CoreData.SetBestScore(7, "Brooklyn_Heights.mp3");
+        CoreData.instance.SetDiamonds(10);
         Assert.Equal("Log in with Facebook to save your progress", LeaderBoardUI.instance.titleText.text);
         string photo = Photo();
         SignIn("1", photo);
         Assert.Equal("Player 1", Read("Users/uid-1/name"));
         Assert.Equal("uid-1", Read("Links/1"));
         Assert.NotNull(Read("Users/uid-1/createdDate"));
-        Dictionary<string, object> data = (Dictionary<string, object>)Json.Deserialize((string)Read("Users/uid-1/gameData"));
-        Assert.Equal(42L, data["diamonds"]);
+        Assert.Equal(7L, Read("LeaderBoards/Brooklyn_Heights/uid-1"));
+        Assert.Equal(7L, Read("LeaderBoards/Total/uid-1"));
         AssertPhotoShown(photo);
+        CoreData.instance.IncreaseDiamonds(15);
+        Host.Pause(true);
+
+        TestGame.Restart(TestGame.TempDir());
+        SignIn("1");
+        Assert.Equal(25, CoreData.instance.GetDiamonds());
+        Assert.Equal(7, CoreData.GetBestScore("Brooklyn_Heights.mp3"));
+        Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("TrapHipHop.mp3", "OPEN"));
+        Assert.Equal("Brooklyn Heights", SongList.instance.transform.Find("Brooklyn_Heights.mp3").GetComponent<Text>().text);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
