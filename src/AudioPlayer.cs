@@ -55,7 +55,7 @@ public class AudioPlayer : MonoBehaviour
 #endif
     }
 
-    void Destroy()
+    void OnDestroy()
     {
 #if UNITY_ANDROID
         if (androidMediaPlayer != null)
@@ -156,6 +156,7 @@ public class AudioPlayer : MonoBehaviour
 
                 dictionary.Add(name, data);
             }
+            fd.Call("close");
         }
 #endif
     }

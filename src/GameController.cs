@@ -330,8 +330,8 @@ public class GameController : MonoBehaviour
                         wrongTouchTime > jumpTime / 2f)
                     {
                         badTouchCount++;
-                        badTouchStartTime = Time.time;
                     }
+                    badTouchStartTime = Time.time;
                 }
             }
         }

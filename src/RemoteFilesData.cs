@@ -498,8 +498,10 @@ public class RemoteFilesData : MonoBehaviour
 	public static string StreamingURL()
 	{
 		string streamingURL = "file://" + Application.streamingAssetsPath + "/";
-		// Overwrites the line above, so the Android jar URL is always used.
+#if UNITY_ANDROID
+		// On Android the bundled files sit inside the APK, read through its jar URL.
 		streamingURL = "jar:file://" + Application.dataPath + "!/assets/";
+#endif
 		return streamingURL;
 	}
 

@@ -448,7 +448,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 		SuperpoweredSDK.instance.SetPosition(delayTime, false);
 		
 		if(delayTime < 0){
-			StartCoroutine(PlayMusicDelay(delayTime));
+			StartCoroutine(PlayMusicDelay(-delayTime));
 		}else{
 			SuperpoweredSDK.instance.SmoothPlay(1);
 		}
@@ -645,6 +645,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 			}
 			
 			bgsIm[currentBg].gameObject.SetActive(true);
+			bgsIm[currentBg].CrossFadeAlpha(1f, 0f, false);
 
 			for(int i=0; i<blockList.Count; i++){
 				Block bl = blockList[i];

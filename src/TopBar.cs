@@ -87,15 +87,15 @@ public class TopBar : MonoBehaviour {
 		yield return new WaitForSeconds (0.4f); 
 		diamondPlusText.transform.gameObject.SetActive (false);
 
-		if (amount < 0) {
+		// The pending remainder and this change are summed with their signs; updateSign keeps the
+		// direction of the sum and updateAmount its size.
+		int pending = updateSign * updateAmount + amount;
+		if (pending < 0) {
 			updateSign = -1;
 		} else {
 			updateSign = 1;
 		}
-		// With the sign applied, updateAmount grows by |amount|. Two overlapping changes of
-		// opposite sign share one updateSign, so the later one sets the direction for the whole
-		// remainder.
-		updateAmount = updateAmount + updateSign * amount;
+		updateAmount = Mathf.Abs(pending);
 		// The per-frame step is frame-rate based. At 60 fps (deltaTime about 0.0167) with 300
 		// pending, the cast gives 5, times 4 is 20 per frame. Small amounts truncate to 0, and the
 		// next line forces that up to 1.

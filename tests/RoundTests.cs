@@ -58,6 +58,18 @@ public class RoundTests
     }
 
     [Fact]
+    public void NegativeStartDelayWaitsBeforeTheMusicPlays()
+    {
+        // TrapHipHop starts at 0.5 s; a latency fix of -1 s gives a start delay of -0.5 s.
+        Play(() => RemoteVariables.FixLatency = -1f);
+        Assert.True(Gc.game);
+        Host.Run(0.3f);
+        Assert.False(Sdk.IsPlaying());
+        Host.Run(0.3f);
+        Assert.True(Sdk.IsPlaying());
+    }
+
+    [Fact]
     public void SongThatCannotLoadShowsMessageAndGoesHome()
     {
         TestGame.Boot();

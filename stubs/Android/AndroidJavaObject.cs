@@ -85,6 +85,7 @@ namespace UnityEngine
                 case "android.media.SoundPool.release":
                     sounds = null;
                     return null;
+                case "android.content.res.AssetFileDescriptor.close":
                 case "android.media.SoundPool.stop":
                 case "android.media.SoundPool.autoPause":
                 case "android.media.SoundPool.autoResume":
