@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6: song catalogue, song files, local songs, languages and sound effects.
+// Song catalogue, song files, local songs, languages and sound effects.
 public class CatalogueTests
 {
     const string Header = "Path,Name,BMP,StartTime,Diamonds,Type,MP3 version\n";

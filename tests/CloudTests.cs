@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Sign-in with Facebook, cloud save and leaderboards (issue 8).
+// Sign-in with Facebook, cloud save and leaderboards.
 public class CloudTests
 {
     static DatabaseReference Db => FirebaseDatabase.DefaultInstance.RootReference;

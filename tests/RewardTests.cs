@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7: rewarded videos, interstitials and banners, diamonds, analytics, permission callback, rate us, hourly gift.
+// Rewarded videos, interstitials and banners, diamonds, analytics, permission callback, rate us, hourly gift.
 public class RewardTests
 {
     static StandInAdNetwork Adn => (StandInAdNetwork)AdsManager.instance.adn;
