@@ -94,14 +94,14 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 			if (blockList.Count == 0) {
 				InsertBlock(block);
 				for (int i = 1; i < RemoteVariables.Block_Total; i++) {
-					GameObject newObj = (GameObject) Instantiate(block) as GameObject;
+					GameObject newObj = Instantiate(block);
 					InsertBlock(newObj);
 				}
 				
 				// Copies start inactive; spawn treats an inactive copy as free and takes the first
 				// one found.
 				for(int i=0; i<cloneTotal; i++){
-					GameObject newObj = (GameObject) Instantiate(block) as GameObject;
+					GameObject newObj = Instantiate(block);
 					newObj.SetActive(false);
 					InsertBlock(newObj, true);
 				}
@@ -305,14 +305,11 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 						if(!b.obj.activeSelf){
 							var tp = pos;
 							tp.x = positions[j];
-							var a = cloneList[i];
 							
-							a.obj.transform.position = tp;
-							var cloneB = cloneList[i];
-							cloneB.obj.SetActive(true);
+							b.obj.transform.position = tp;
+							b.obj.SetActive(true);
 							
-							cloneB = cloneList[i];
-							cloneB.pj.Moving(moving, inverse, gamePlay != GAME_PLAY.NORMAL);
+							b.pj.Moving(moving, inverse, gamePlay != GAME_PLAY.NORMAL);
 
 							break;
 						}
@@ -345,12 +342,10 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 						}
 					}
 					
-					var a = cloneList[i];
-					a.obj.transform.position = tp;
-					a = cloneList[i];
-					a.obj.SetActive(true);
+					b.obj.transform.position = tp;
+					b.obj.SetActive(true);
 					
-					cloneList[i].pj.Moving(moving, inverse, gamePlay != GAME_PLAY.NORMAL);
+					b.pj.Moving(moving, inverse, gamePlay != GAME_PLAY.NORMAL);
 
 					break;
 				}
@@ -381,11 +376,11 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 		Block b = default(Block);
 		b.obj = obj;
 		b.pj = obj.GetComponent<PlatformJoker>();
-		b.sq = (GameObject) obj.transform.Find("Square").gameObject;
-		b.ps = (ParticleSystem) ((Transform)b.sq.transform.Find("PS")).GetComponent<ParticleSystem>();
-		b.ma = (Material) b.sq.GetComponent<MeshRenderer>().material;
-		b.anim = (Animator) ((Transform)b.sq.transform.Find("Perfect")).GetComponent<Animator>();
-		b.text = (TextMesh) ((Transform) b.obj.transform.Find("Text")).GetComponent<TextMesh>(); 
+		b.sq = obj.transform.Find("Square").gameObject;
+		b.ps = b.sq.transform.Find("PS").GetComponent<ParticleSystem>();
+		b.ma = b.sq.GetComponent<MeshRenderer>().material;
+		b.anim = b.sq.transform.Find("Perfect").GetComponent<Animator>();
+		b.text = b.obj.transform.Find("Text").GetComponent<TextMesh>(); 
 
 		if(!isClone){
 			b.psMain = b.ps.main;
@@ -483,7 +478,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 				GameObject.DestroyObject(cloneTrees);
 			}
 			
-			cloneTrees = (GameObject) GameObject.Instantiate(trees);
+			cloneTrees = GameObject.Instantiate(trees);
 			
 			if(themeId == 4 || themeId == Configuration.instance.eventThemeId){
 				int c = cloneTrees.transform.GetChild(0).childCount;
@@ -510,9 +505,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 		foreach (Block bl in this.blockList) { 
 			bl.obj.SetActive(true);
 			
-			float offsetX = 0f;
-			Vector3 bPos = bl.obj.transform.position;
-			offsetX = bPos.x;
+			float offsetX = bl.obj.transform.position.x;
 			
 			// On continue, each block returns to the centre and stops moving; its former x is kept
 			// for placing the copies in the same row.
@@ -552,8 +545,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 		});
 		
 		Block firstBlock = this.blockList[0];
-		Material ma = firstBlock.ma;
-		ma.color = (this.blockList [1]).ma.color;
+		firstBlock.ma.color = this.blockList[1].ma.color;
 		
 		Ball.b.gameObject.SetActive(true);
 		Vector3 temp = firstBlock.obj.transform.position;
@@ -819,8 +811,6 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 	}
 
 	IEnumerator UpdateBlockSize (int perfectCount) {
-		float newScale = 0.0f;
-
 		float plusX;
 		if (gamePlay == GAME_PLAY.GRID3) {
 			plusX = 1f;
@@ -828,10 +818,10 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 			plusX = 1f;
 		}
 		
-		newScale = RemoteVariables.Block_DeltaSize;
+		float newScale = RemoteVariables.Block_DeltaSize;
 		// A per-frame step that keeps the x:z ratio of block 0; over about 0.2 s the width changes
 		// by Block_DeltaSize in total.
-		Vector3 temp = new Vector3(plusX, 0, (float)this.blockList[0].sq.transform.localScale.z/(float)this.blockList[0].sq.transform.localScale.x) * RemoteVariables.Block_DeltaSize * Time.deltaTime/0.2f;
+		Vector3 temp = new Vector3(plusX, 0, this.blockList[0].sq.transform.localScale.z/this.blockList[0].sq.transform.localScale.x) * RemoteVariables.Block_DeltaSize * Time.deltaTime/0.2f;
 		
 		while (newScale > 0) {
 			newScale -= RemoteVariables.Block_DeltaSize * Time.deltaTime/0.2f;

@@ -85,10 +85,8 @@ public class Util : MonoBehaviour
 
 	public static string GetAppUrl()
 	{
-		string url = string.Empty;
 		string format = "http://play.google.com/store/apps/details?id={0}";
-		url = format.Replace("{0}", Application.identifier);
-		return url;
+		return format.Replace("{0}", Application.identifier);
 	}
 
     /// <summary>
