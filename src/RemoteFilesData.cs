@@ -473,7 +473,7 @@ public class RemoteFilesData : MonoBehaviour
 			// The translation file sits in the same remote folder as the config:
 			// ".../data/songconfig.csv" gives ".../data/localization.csv".
 			int index = RemoteVariables.ConfigPath.LastIndexOf(@"/");
-			return RemoteVariables.ConfigPath.Substring(0, index) + "/localization.csv";
+			return RemoteVariables.ConfigPath.Substring(0, index) + "/" + languageFileName;
 		}
 		else
 		{
