@@ -17,7 +17,7 @@ public class ItweenShakeEffect : MonoBehaviour
     /// <summary>
     /// Stops Update from starting a new pause coroutine each frame while one is waiting.
     /// </summary>
-    bool waitsharking = false;
+    bool waitShaking = false;
     GameObject badge;
 
     void Start()
@@ -31,7 +31,7 @@ public class ItweenShakeEffect : MonoBehaviour
         if (isShake())
         {
             temp_shake_intensity = shake_intensity;
-            waitsharking = false;
+            waitShaking = false;
         }
     }
     void Update()
@@ -49,9 +49,9 @@ public class ItweenShakeEffect : MonoBehaviour
                 originRotation.w + UnityEngine.Random.Range(-temp_shake_intensity, temp_shake_intensity) * .2f);
                 temp_shake_intensity -= shake_decay;
             }
-            else if (!waitsharking)
+            else if (!waitShaking)
             {
-                waitsharking = true;
+                waitShaking = true;
                 StartCoroutine(Shake());
             }
             badge.SetActive(true);
@@ -68,7 +68,7 @@ public class ItweenShakeEffect : MonoBehaviour
     {
         yield return new WaitForSeconds(1);
         temp_shake_intensity = shake_intensity;
-        waitsharking = false;
+        waitShaking = false;
     }
 
     /// <summary>
