@@ -29,7 +29,7 @@ public static class Program
             Console.WriteLine("Song " + song + " could not be loaded.");
             return;
         }
-        Console.WriteLine("Playing " + song + " (" + Spawner.s.bmp + " BPM, " + SuperpoweredSDK.instance.musicLength.ToString("0.0") + " s)");
+        Console.WriteLine("Playing " + song + " (" + Spawner.s.bpm + " BPM, " + SuperpoweredSDK.instance.musicLength.ToString("0.0") + " s)");
 
         Player.Tap();
         Player.Steer(landings / 2);

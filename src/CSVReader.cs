@@ -13,7 +13,7 @@ public class CSVReader
             List<string> row = rows[i];
             Item item = new Item();
             if (row.Count < 7 || row[0].Trim() == string.Empty
-                || !float.TryParse(row[2], NumberStyles.Float, CultureInfo.InvariantCulture, out item.bmp)
+                || !float.TryParse(row[2], NumberStyles.Float, CultureInfo.InvariantCulture, out item.bpm)
                 || !float.TryParse(row[3], NumberStyles.Float, CultureInfo.InvariantCulture, out item.startTime)
                 || !int.TryParse(row[4], NumberStyles.Integer, CultureInfo.InvariantCulture, out item.diamonds)
                 || !int.TryParse(row[6], NumberStyles.Integer, CultureInfo.InvariantCulture, out item.version))

@@ -66,7 +66,7 @@ public class FileSelector : MonoBehaviour
             Item song = new Item();
             song.path = filePath;
             song.name = Util.FileNameToTitle(Path.GetFileName(filePath));
-            song.bmp = 100;
+            song.bpm = 100;
             song.type = SONGTYPE.OPEN.ToString();
             song.version = 1;
             RemoteFilesData.instance.AddSongLocal(song);

@@ -346,7 +346,7 @@ public class GameController : MonoBehaviour
             // The ball eases toward destination by a fraction of the gap each frame, scaled by
             // song speed and tempo, so it never overshoots while the divisor is above the other
             // factors.
-            float dif = Ball.b.ph.timeScale * (Spawner.s.bmp / 100f) * (destination - Ball.b.cTransform.position.x) / RemoteVariables.FingerSensitivity;
+            float dif = Ball.b.ph.timeScale * (Spawner.s.bpm / 100f) * (destination - Ball.b.cTransform.position.x) / RemoteVariables.FingerSensitivity;
             // Normalises the step to 60 fps so a 30 fps target moves twice as far per frame.
             dif *= 60f / Application.targetFrameRate;
 

@@ -387,9 +387,9 @@ public class RemoteFilesData : MonoBehaviour
 				catch { }
 				item.type = SONGTYPE.OPEN.ToString();
 				// Speeds under 50 are raised to 100.
-				if(item.bmp < 50)
+				if(item.bpm < 50)
 				{
-					item.bmp = 100;
+					item.bpm = 100;
 				}
 				// Add throws if two saved entries decode to the same path.
 				localSongList.Add(item.path, item);
@@ -421,7 +421,7 @@ public class RemoteFilesData : MonoBehaviour
 			index++;
 			data += Util.Base64Encode(item.path) + ",";
 			data += Util.Base64Encode(item.name) + ",";
-			data += item.bmp + ",";
+			data += item.bpm + ",";
 			data += item.startTime + ",";
 			data += item.diamonds + ",";
 			data += item.type + ",";

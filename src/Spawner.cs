@@ -18,7 +18,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 	public Color burnedColor;
 
 	// variable things
-	[HideInInspector]public float bmp;
+	[HideInInspector]public float bpm;
 	[HideInInspector]public float time;
 	[HideInInspector]public int spawnCount;
 
@@ -64,7 +64,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 		// Two side copies per visible block plus two spare, so GRID3 can show two copies for every
 		// live block; zero when the challenge is off, so the clone branches in spawn find nothing.
 		cloneTotal = RemoteVariables.Block_Total * 2 + 2;
-		this.bmp = song.bmp;
+		this.bpm = song.bpm;
 		this.delayTime = song.startTime;
 		
 		isNewChallenge = CoreData.CheckNewChallenge();
@@ -78,7 +78,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
 			}
 			
 			// One beat in seconds; e.g. 120 bpm gives 0.5 s between blocks.
-			this.time = 60 / this.bmp;
+			this.time = 60 / this.bpm;
 			// Pulls the music start one beat earlier only when the song's start time exceeds a
 			// beat; e.g. startTime 1.2 s at 0.5 s per beat becomes 0.7 s.
 			if (delayTime > time) {

@@ -183,11 +183,11 @@ public class CatalogueTests
     {
         string data = TestGame.Boot();
         string path = "/sdcard/Mùsic, live/a,b.mp3";
-        Files.AddSongLocal(new Item { path = path, name = "Chanson, été", bmp = 30, type = "OPEN", version = 1 });
+        Files.AddSongLocal(new Item { path = path, name = "Chanson, été", bpm = 30, type = "OPEN", version = 1 });
         TestGame.Restart(data);
         Item song = Files.localSongList[path];
         Assert.Equal("Chanson, été", song.name);
-        Assert.Equal(100f, song.bmp);
+        Assert.Equal(100f, song.bpm);
     }
 
     [Fact]
@@ -223,7 +223,7 @@ public class CatalogueTests
     {
         var items = CSVReader.GetConfig(Header + "a.mp3,\"Song, \"\"Live\"\"\",90,0.5,10,LOCK,2\r\nb.mp3,B,fast,0,0,OPEN,1\n\nc.mp3,C,1,2,3,OPEN\n");
         Item a = Assert.Single(items.Values);
-        Assert.Equal(("a.mp3", "Song, \"Live\"", 90f, 0.5f, 10, "LOCK", 2), (a.path, a.name, a.bmp, a.startTime, a.diamonds, a.type, a.version));
+        Assert.Equal(("a.mp3", "Song, \"Live\"", 90f, 0.5f, 10, "LOCK", 2), (a.path, a.name, a.bpm, a.startTime, a.diamonds, a.type, a.version));
         string[,] grid = CSVReader.SplitCsvGrid("Key,English\r\n\nK,\"a, b\"\n", true);
         Assert.Equal(new[] { 3, 3 }, new[] { grid.GetLength(0), grid.GetLength(1) });
         Assert.Equal("a, b", grid[1, 1]);
